@@ -1,48 +1,25 @@
 using System;
-using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading;
 using Xunit;
 
 namespace KNmPrapaBD.Tests
 {
-    public class KNmPrapaTests : IClassFixture<ServidorPrueba>, IDisposable
+    public class KNmPrapaTests : IClassFixture<ServidorPrueba>
     {
         private readonly ServidorPrueba servidor;
-        // The stand-in's ServiceHost takes a few sessions at a time, so each test closes its own.
-        private readonly List<KNmPrapa> abiertos = new List<KNmPrapa>();
+        private readonly KNmPrapa prapa;
 
         public KNmPrapaTests(ServidorPrueba servidor)
         {
             this.servidor = servidor;
-        }
-
-        public void Dispose()
-        {
-            foreach (var prapa in abiertos) { prapa.Dispose(); }
-        }
-
-        private KNmPrapa Nuevo(string puerto)
-        {
-            var prapa = new KNmPrapa();
-            prapa.Set_Appserver("localhost", puerto);
-            abiertos.Add(prapa);
-            return prapa;
-        }
-
-        private KNmPrapa Conectado(string puerto)
-        {
-            var prapa = Nuevo(puerto);
-            object dataOut;
-            string error;
-            Assert.Equal(0, prapa.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
-            return prapa;
+            prapa = servidor.Prapa;
         }
 
         [Fact]
         public void ProgramLogin_DevuelveResultadoYTextoDeError()
         {
-            var prapa = Nuevo(servidor.Puerto);
             object dataOut;
             string error;
             Assert.Equal(0, prapa.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
@@ -54,13 +31,12 @@ namespace KNmPrapaBD.Tests
         [Fact]
         public void BuscarFechaServidor_DevuelveLaFechaDelServidor()
         {
-            Assert.InRange(Conectado(servidor.Puerto).BuscarFechaServidor(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
+            Assert.InRange(prapa.BuscarFechaServidor(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
         }
 
         [Fact]
         public void Generic_EnviaArregloYDBNullComoArreglo()
         {
-            var prapa = Conectado(servidor.Puerto);
             object dataOut;
             Assert.Equal(2, prapa.Generic(new object[] { 7, "b" }, out dataOut));
             Assert.Equal(new object[] { 7, "b" }, (object[])dataOut);
@@ -73,7 +49,7 @@ namespace KNmPrapaBD.Tests
         {
             object dataOut;
             string error;
-            Assert.Equal(0, Conectado(servidor.Puerto).EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+            Assert.Equal(0, prapa.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
             Assert.Equal(new object[] { "SELECT 1" }, (object[])dataOut);
             Assert.Equal("", error);
         }
@@ -81,7 +57,6 @@ namespace KNmPrapaBD.Tests
         [Fact]
         public void BuscarPathProgramaArreglo_UsaLaEmpresaAsignada()
         {
-            var prapa = Conectado(servidor.Puerto);
             prapa.AsignaEmpresa(new object[] { "EMP01" });
             object dataOut;
             prapa.BuscarPathProgramaArreglo(new object[] { "NOM001", "NOM002" }, "", "U", "u1", out dataOut);
@@ -91,24 +66,23 @@ namespace KNmPrapaBD.Tests
         [Fact]
         public void ActualizarSalidas_LlegaAlServidor()
         {
-            Conectado(servidor.Puerto).ActualizarSalidas("NOM777");
-            Assert.Contains("ActualizarSalidas NOM777 ana", servidor.Salida);
+            prapa.ActualizarSalidas("NOM777");
+            Assert.True(SpinWait.SpinUntil(() => servidor.Salida.Contains("ActualizarSalidas NOM777 ana"), 5000));
         }
 
         [Fact]
         public void GenerarRMT_DevuelveElNumeroDeItems()
         {
-            Assert.Equal(3, Conectado(servidor.Puerto).GenerarRMT(new object[] { 1, 2, 3 }));
+            Assert.Equal(3, prapa.GenerarRMT(new object[] { 1, 2, 3 }));
         }
 
         [Fact]
         public void AS_ApplyUpdatesYAS_GetRecords_GuardanYLeenElPaquete()
         {
-            var prapa = Conectado(servidor.Puerto);
             int errores;
             object owner = "";
             byte[] paquete = Encoding.UTF8.GetBytes("<DATAPACKET/>");
-            Assert.Equal(DBNull.Value, prapa.AS_ApplyUpdates("dspA", paquete, 0, out errores, ref owner));
+            Assert.Equal(DBNull.Value, prapa.AS_ApplyUpdates("dspPaquete", paquete, 0, out errores, ref owner));
             Assert.Equal(0, errores);
 
             var casos = new[] { Tuple.Create((object)DBNull.Value, 1), Tuple.Create((object)5, 1), Tuple.Create((object)new object[] { 1, 2, 3 }, 3) };
@@ -116,7 +90,7 @@ namespace KNmPrapaBD.Tests
             {
                 int registros;
                 object parametros = caso.Item1;
-                Assert.Equal(paquete, prapa.AS_GetRecords("dspA", -1, out registros, 0, null, ref parametros, ref owner));
+                Assert.Equal(paquete, prapa.AS_GetRecords("dspPaquete", -1, out registros, 0, null, ref parametros, ref owner));
                 Assert.Equal(caso.Item2, registros);
                 Assert.Equal("", parametros);
             }
@@ -125,12 +99,13 @@ namespace KNmPrapaBD.Tests
         [Fact]
         public void AS_GetProviderNamesYAS_GetParams_DescribenLosProveedores()
         {
-            var prapa = Conectado(servidor.Puerto);
             int errores;
             object owner = "";
             prapa.AS_ApplyUpdates("dspA", new byte[4], 0, out errores, ref owner);
             prapa.AS_ApplyUpdates("dspB", new byte[9], 0, out errores, ref owner);
-            Assert.Equal("dspA,dspB", prapa.AS_GetProviderNames());
+            var nombres = ((string)prapa.AS_GetProviderNames()).Split(',');
+            Assert.Contains("dspA", nombres);
+            Assert.Contains("dspB", nombres);
             Assert.Equal("dspB:9", prapa.AS_GetParams("dspB", ref owner));
         }
 
@@ -138,7 +113,7 @@ namespace KNmPrapaBD.Tests
         public void AS_RowRequest_DevuelveLaFila()
         {
             object owner = "";
-            Assert.Equal("fila 4", Conectado(servidor.Puerto).AS_RowRequest("dspA", "fila 4", 1, ref owner));
+            Assert.Equal("fila 4", prapa.AS_RowRequest("dspA", "fila 4", 1, ref owner));
         }
 
         [Fact]
@@ -146,14 +121,13 @@ namespace KNmPrapaBD.Tests
         {
             object parametros = "";
             object owner = "";
-            Conectado(servidor.Puerto).AS_Execute("dspA", "DELETE FROM T", ref parametros, ref owner);
+            prapa.AS_Execute("dspA", "DELETE FROM T", ref parametros, ref owner);
             Assert.Equal("DELETE FROM T", owner);
         }
 
         [Fact]
         public void AS_DataRequest_EnviaArregloYDBNullComoArreglo()
         {
-            var prapa = Conectado(servidor.Puerto);
             Assert.Equal(2, prapa.AS_DataRequest("dspA", new object[] { 1, 2 }));
             Assert.Equal(1, prapa.AS_DataRequest("dspA", DBNull.Value));
         }
@@ -161,9 +135,13 @@ namespace KNmPrapaBD.Tests
         [Fact]
         public void Dispose_CierraElCanal()
         {
-            var prapa = Conectado(servidor.Puerto);
-            prapa.Dispose();
-            var e = Assert.Throws<COMException>(() => prapa.BuscarFechaServidor());
+            var propio = new KNmPrapa();
+            propio.Set_Appserver("localhost", servidor.Puerto);
+            object dataOut;
+            string error;
+            propio.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error);
+            propio.Dispose();
+            var e = Assert.Throws<COMException>(() => propio.BuscarFechaServidor());
             Assert.Contains("ObjectDisposedException", e.Message);
         }
 
@@ -173,7 +151,7 @@ namespace KNmPrapaBD.Tests
             int registros;
             object parametros = DBNull.Value;
             object owner = "";
-            var e = Assert.Throws<COMException>(() => Conectado(servidor.Puerto).AS_GetRecords("dspNada", -1, out registros, 0, "", ref parametros, ref owner));
+            var e = Assert.Throws<COMException>(() => prapa.AS_GetRecords("dspNada", -1, out registros, 0, "", ref parametros, ref owner));
             Assert.Equal("Proveedor desconocido: dspNada", e.Message);
         }
 
@@ -183,7 +161,7 @@ namespace KNmPrapaBD.Tests
             var e = Assert.Throws<COMException>(() => new KNmPrapa().BuscarFechaServidor());
             Assert.Contains("NullReferenceException", e.Message);
             object dataOut;
-            e = Assert.Throws<COMException>(() => Conectado(servidor.Puerto).BuscarPathProgramaArreglo("NOM001", "", "U", "u1", out dataOut));
+            e = Assert.Throws<COMException>(() => prapa.BuscarPathProgramaArreglo("NOM001", "", "U", "u1", out dataOut));
             Assert.Contains("InvalidCastException", e.Message);
         }
 
@@ -192,14 +170,12 @@ namespace KNmPrapaBD.Tests
         {
             using (var propio = new ServidorPrueba())
             {
-                var prapa = Conectado(propio.Puerto);
                 propio.Detener();
                 propio.Iniciar();
                 object dataOut;
                 string error;
-                Assert.Equal(0, prapa.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error));
+                Assert.Equal(0, propio.Prapa.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error));
                 Assert.Equal(new object[] { "SELECT 2" }, (object[])dataOut);
-                prapa.Dispose();
             }
         }
     }

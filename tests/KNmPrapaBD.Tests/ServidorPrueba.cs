@@ -9,11 +9,14 @@ using System.Threading;
 namespace KNmPrapaBD.Tests
 {
     /// <summary>
-    /// Runs the stand-in server KNmPrapaWCF.exe as its own mono process on a loopback port.
+    /// Runs the stand-in server KNmPrapaWCF.exe as its own mono process on a loopback port, with
+    /// one KNmPrapa logged in to it, as the COM caller keeps one. Mono's server can stop accepting
+    /// when a session closes while another connects, so the tests share that one session.
     /// </summary>
     public class ServidorPrueba : IDisposable
     {
         public readonly string Puerto;
+        public readonly KNmPrapa Prapa = new KNmPrapa();
         private readonly StringBuilder salida = new StringBuilder();
         private Process proceso;
 
@@ -24,6 +27,10 @@ namespace KNmPrapaBD.Tests
             Puerto = ((IPEndPoint)libre.LocalEndpoint).Port.ToString();
             libre.Stop();
             Iniciar();
+            Prapa.Set_Appserver("localhost", Puerto);
+            object dataOut;
+            string error;
+            Prapa.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error);
         }
 
         public string Salida { get { lock (salida) { return salida.ToString(); } } }
@@ -53,7 +60,8 @@ namespace KNmPrapaBD.Tests
 
         public void Dispose()
         {
-            if (!proceso.HasExited) { Detener(); }
+            Prapa.Dispose();
+            Detener();
         }
     }
 }
