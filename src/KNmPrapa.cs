@@ -65,9 +65,10 @@ namespace KNmPrapaBD
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         /// <summary>
-        /// This passes the update to the server. On a connection loss or timeout it reconnects,
-        /// logs in again and retries exactly once. An exception thrown by the retry inside a catch
-        /// block is not handled by the later catch clauses, so it reaches the caller unwrapped.
+        /// This passes the update to the server. On a connection loss it reconnects, logs in again
+        /// and retries exactly once. An exception thrown by the retry inside a catch block is not
+        /// handled by the later catch clauses, so it reaches the caller unwrapped. On a timeout it
+        /// reconnects and logs in again but reports the inactivity message without retrying.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors,
                                        out int ErrorCount, ref object OwnerData)
@@ -99,14 +100,12 @@ namespace KNmPrapaBD
                 { return result; }
             }
             // Excepcion generada cuando hay problemas de conexion 
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 //Restablece Server
                 InicializaServer();
-                // Repite Ejecucion
-                var result=com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result == null) { return DBNull.Value; } else
-                { return result; }
+                // No se repite: el servidor pudo haber aplicado ya el delta
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -626,8 +625,9 @@ namespace KNmPrapaBD
         }
 
         /// <summary>
-        /// A connection loss or a timeout triggers a reconnect, a new login and exactly one retry
-        /// with the same input. An error raised by the retry propagates without being wrapped.
+        /// A connection loss triggers a reconnect, a new login and exactly one retry with the same
+        /// input. An error raised by the retry propagates without being wrapped. A timeout triggers
+        /// the reconnect and login but is reported with the inactivity message, not retried.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out String pStError)
         {
@@ -663,18 +663,12 @@ namespace KNmPrapaBD
                 return result;
             }
             // Excepcion generada cuando pasa tiempo de inactividad
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 //Restablece Server
                 InicializaServer();
-                // Repite Ejecucion
-                object[] dataIN = (object[])pDataIN;
-                object[] dataOUT;
-
-                int result = com.EjecutarSQL(dataIN, out dataOUT, out pStError);
-                pDataOUT = dataOUT;
-
-                return result;
+                // No se repite: el servidor pudo haber ejecutado ya la sentencia
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             // Excepcion generada por el Servidor
             catch (Exception e)
@@ -716,7 +710,8 @@ namespace KNmPrapaBD
             g_valueB = valueB;
 
             
-            // This replaces the current channel without closing the previous one.
+            // The previous channel is aborted before it is replaced.
+            if (com != null) { ((IClientChannel)com).Abort(); }
             com = new ServiceWrapper<IKNmPrapaWCF>(valueA, valueB).Channel;
         }
 

@@ -170,12 +170,31 @@ namespace KNmPrapaBD.Tests
         {
             using (var propio = new ServidorPrueba())
             {
-                propio.Detener();
-                propio.Iniciar();
                 object dataOut;
                 string error;
+                int errores, registros;
+                object parametros = DBNull.Value;
+                object owner = "";
+                // Mono reports the first call after the server's restart as a timeout. An update or
+                // a statement is not sent again then, as the server may have applied it already.
+                propio.Detener();
+                propio.Iniciar();
+                var e = Assert.Throws<COMException>(() => propio.Prapa.AS_ApplyUpdates("dspA", new byte[2], 0, out errores, ref owner));
+                Assert.Contains("El tiempo de inactividad", e.Message);
+                e = Assert.Throws<COMException>(() => propio.Prapa.AS_GetRecords("dspA", -1, out registros, 0, "", ref parametros, ref owner));
+                Assert.Equal("Proveedor desconocido: dspA", e.Message);
+
+                propio.Detener();
+                propio.Iniciar();
+                e = Assert.Throws<COMException>(() => propio.Prapa.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error));
+                Assert.Contains("El tiempo de inactividad", e.Message);
                 Assert.Equal(0, propio.Prapa.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error));
-                Assert.Equal(new object[] { "SELECT 2" }, (object[])dataOut);
+
+                // A fetch is retried on the new channel after the login is replayed.
+                propio.Detener();
+                propio.Iniciar();
+                var f = Assert.ThrowsAny<Exception>(() => propio.Prapa.AS_GetRecords("dspA", -1, out registros, 0, "", ref parametros, ref owner));
+                Assert.Equal("Proveedor desconocido: dspA", f.Message);
             }
         }
     }
