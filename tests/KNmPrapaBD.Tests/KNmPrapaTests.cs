@@ -189,6 +189,7 @@ namespace KNmPrapaBD.Tests
                 e = Assert.Throws<COMException>(() => propio.Prapa.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error));
                 Assert.Contains("El tiempo de inactividad", e.Message);
                 Assert.Equal(0, propio.Prapa.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error));
+                Assert.Equal(new object[] { "SELECT 2" }, (object[])dataOut);
 
                 // A fetch is retried on the new channel after the login is replayed.
                 propio.Detener();
