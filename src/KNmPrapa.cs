@@ -17,7 +17,7 @@ namespace KNmPrapaBD
     [ComVisible(true)]
     public interface IKNmPrapa
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStHost, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out String p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -55,8 +55,8 @@ namespace KNmPrapaBD
         private object g_data_in;   
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_puerto;
 
         /// <summary>
         /// This text is shown to the caller in place of the WCF message when a call times out, or
@@ -688,7 +688,7 @@ namespace KNmPrapaBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_puerto);
 
             // A login result of 1 is treated as failure, and the server's error text becomes the
             // COMException message. The login's own connection errors return 0 and so do not throw
@@ -701,18 +701,18 @@ namespace KNmPrapaBD
         /// <summary>
         /// Crea un ChannelFactory para instanciar un nuevo canal en el Servidor
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStHost, string pStPuerto)
         {
             //Recupero para los intentos posteriores a una desconexión del server
-            g_valueA = valueA;
+            g_host = pStHost;
             // Both values are stored before the channel is created, so a later reconnect targets
             // the same endpoint.
-            g_valueB = valueB;
+            g_puerto = pStPuerto;
 
             
             // The previous channel is aborted before it is replaced.
             if (com != null) { ((IClientChannel)com).Abort(); }
-            com = new ServiceWrapper<IKNmPrapaWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmPrapaWCF>(pStHost, pStPuerto).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)
