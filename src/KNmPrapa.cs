@@ -62,7 +62,7 @@ namespace KNmPrapaBD
         /// This text is shown to the caller in place of the WCF message when a call times out, or
         /// for some methods when the connection is lost.
         /// </summary>
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         /// <summary>
         /// This passes the update to the server. On a connection loss it reconnects, logs in again
@@ -105,7 +105,7 @@ namespace KNmPrapaBD
                 //Restablece Server
                 InicializaServer();
                 // No se repite: el servidor pudo haber aplicado ya el delta
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -224,7 +224,7 @@ namespace KNmPrapaBD
             // Excepcion generada cuando pasa tiempo de inactividad
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             // Excepcion generada por el Servidor
             catch (Exception e)
@@ -259,7 +259,7 @@ namespace KNmPrapaBD
             // Excepcion generada cuando pasa tiempo de inactividad
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             // Excepcion generada por el Servidor
             catch (Exception e)
@@ -290,7 +290,7 @@ namespace KNmPrapaBD
             // Excepcion generada cuando pasa tiempo de inactividad
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             // Excepcion generada por el Servidor
             catch (Exception e)
@@ -325,7 +325,7 @@ namespace KNmPrapaBD
             // Excepcion generada cuando pasa tiempo de inactividad
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             // Excepcion generada por el Servidor
             catch (Exception e)
@@ -360,7 +360,7 @@ namespace KNmPrapaBD
             // Excepcion generada cuando pasa tiempo de inactividad
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             // Excepcion generada por el Servidor
             catch (Exception e)
@@ -451,12 +451,12 @@ namespace KNmPrapaBD
             // Excepcion generada cuando hay problemas de conexion 
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             // Excepcion generada cuando pasa tiempo de inactividad
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             // Excepcion generada por el Servidor
             catch (Exception e)
@@ -483,12 +483,12 @@ namespace KNmPrapaBD
             // Excepcion generada cuando hay problemas de conexion 
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             // Excepcion generada cuando pasa tiempo de inactividad
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             // Excepcion generada por el Servidor
             catch (Exception e)
@@ -511,12 +511,12 @@ namespace KNmPrapaBD
             // Excepcion generada cuando hay problemas de conexion 
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             // Excepcion generada cuando pasa tiempo de inactividad
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             // Excepcion generada por el Servidor
             catch (Exception e)
@@ -549,12 +549,12 @@ namespace KNmPrapaBD
             // Excepcion generada cuando hay problemas de conexion 
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             // Excepcion generada cuando pasa tiempo de inactividad
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             // Excepcion generada por el Servidor
             catch (Exception e)
@@ -580,12 +580,12 @@ namespace KNmPrapaBD
             // Excepcion generada cuando hay problemas de conexion 
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             // Excepcion generada cuando pasa tiempo de inactividad
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             // Excepcion generada por el Servidor
             catch (Exception e)
@@ -610,12 +610,12 @@ namespace KNmPrapaBD
             // Excepcion generada cuando hay problemas de conexion 
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             // Excepcion generada cuando pasa tiempo de inactividad
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             // Excepcion generada por el Servidor
             catch (Exception e)
@@ -668,7 +668,7 @@ namespace KNmPrapaBD
                 //Restablece Server
                 InicializaServer();
                 // No se repite: el servidor pudo haber ejecutado ya la sentencia
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             // Excepcion generada por el Servidor
             catch (Exception e)
