@@ -567,10 +567,7 @@ namespace KNmPrapaBD
         {
             try
             {
-                object[] prog = (object[])pDataIN;
-
-                int result = com.GenerarRMT(prog);
-                return result;
+                return com.GenerarRMT((object[])pDataIN);
             }
             // Excepcion generada por el Servidor
             catch (FaultException e)
@@ -598,9 +595,7 @@ namespace KNmPrapaBD
         {
             try
             {
-                object[] prog = (object[])pDataIN;
-
-                com.AsignaEmpresa(prog);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             // Excepcion generada por el Servidor
             catch (FaultException e)
