@@ -1,6 +1,5 @@
 using System;
 using Midas;
-using Microsoft.Win32;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KactusDiscovery;
@@ -131,7 +130,7 @@ namespace KNmPrapaBD
 
             object[] dataIn;
 
-            if ((Params is object[]) && !(Params is DBNull))
+            if (Params is object[])
             {
                 dataIn = (object[])Params;
             }
@@ -285,7 +284,7 @@ namespace KNmPrapaBD
                 //Restablece Server
                 InicializaServer();
                 // Repite Ejecucion
-                return com.AS_GetParams(ProviderName, ref OwnerData); ;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             // Excepcion generada cuando pasa tiempo de inactividad
             catch (TimeoutException e)
